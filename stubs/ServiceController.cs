@@ -7,8 +7,8 @@ namespace System.ServiceProcess
 {
     public enum ServiceControllerStatus
     {
-        Stopped = 1,
-        Running = 4
+        Stopped,
+        Running
     }
 
     public class ServiceController
