@@ -21,7 +21,7 @@ namespace IntuneAppRepair
             {
                 // Opened writable because DeleteSubKeyTree below needs write access to this key.
                 var key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\IntuneManagementExtension\Win32Apps", true);
-                string[] keyNames = key.GetSubKeyNames();
+                string[] keyNames = key?.GetSubKeyNames() ?? new string[0];
                 var UserObjectID = "";
 
                 // If several subkeys match, only the last one found is kept and deleted.
@@ -45,14 +45,23 @@ namespace IntuneAppRepair
 
                     var service = new ServiceController("Microsoft Intune Management Extension");
 
-                    Console.WriteLine("Stopping Microsoft Intune Management Extension Service");
-                    service.Stop();
-                    // Start is only valid once the service has fully stopped, so the wait must
-                    // come first.
-                    service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
-                    Console.WriteLine("Starting Microsoft Intune Management Extension Service");
-                    service.Start();
-                    service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                    try
+                    {
+                        Console.WriteLine("Stopping Microsoft Intune Management Extension Service");
+                        if (service.Status != ServiceControllerStatus.Stopped)
+                        {
+                            service.Stop();
+                        }
+                        // Start is only valid once the service has fully stopped, so the wait must
+                        // come first.
+                        service.WaitForStatus(ServiceControllerStatus.Stopped, TimeSpan.FromSeconds(30));
+                        Console.WriteLine("Starting Microsoft Intune Management Extension Service");
+                        service.Start();
+                        service.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
+                    }
+                    catch (System.ServiceProcess.TimeoutException)
+                    {
+                    }
                     // Anything other than Running after the wait is reported as a possible need to
                     // reboot.
                     if (service.Status == ServiceControllerStatus.Running)

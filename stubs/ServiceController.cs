@@ -11,6 +11,11 @@ namespace System.ServiceProcess
         Running
     }
 
+    public class TimeoutException : SystemException
+    {
+        public TimeoutException(string message) : base(message) { }
+    }
+
     public class ServiceController
     {
         private readonly string serviceName;

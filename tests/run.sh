@@ -35,5 +35,8 @@ check "N changes nothing" eval 'kept "$zero" "$user/app1" operationalstate && ! 
 run 'y\n' "$zero" operationalstate
 check "Y with no user key changes nothing" eval 'kept "$zero" operationalstate && ! has "Stopping"'
 
+run 'y\n'
+check "Y with no Win32Apps key ends without a crash" eval '! has Exception && ! has "Stopping"'
+
 echo "$passed passed, $failed failed"
 [ "$failed" -eq 0 ]
