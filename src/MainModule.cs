@@ -29,8 +29,8 @@ namespace IntuneAppRepair
                 {
                     // Five parts means four dashes, which is the shape of a GUID-style name; other
                     // subkeys are ignored.
-                    var numDashes = keyName.Split(new char[] { '-' }).Count();
-                    if (numDashes == 5 && keyName != "00000000-0000-0000-0000-000000000000")
+                    var numParts = keyName.Split(new char[] { '-' }).Count();
+                    if (numParts == 5 && keyName != "00000000-0000-0000-0000-000000000000")
                     {
                         Console.WriteLine("User Object ID: " + keyName);
                         UserObjectID = keyName;
