@@ -29,7 +29,7 @@ namespace IntuneAppRepair
                 {
                     // Five parts means four dashes, which is the shape of a GUID-style name; other
                     // subkeys are ignored.
-                    var numParts = keyName.Split(new char[] { '-' }).Count();
+                    var numParts = keyName.Split('-').Count();
                     if (numParts == 5 && keyName != "00000000-0000-0000-0000-000000000000")
                     {
                         Console.WriteLine("User Object ID: " + keyName);
