@@ -1,9 +1,7 @@
-using Microsoft.VisualBasic.CompilerServices;
 using Microsoft.Win32;
 using System;
 using System.Linq;
 using System.ServiceProcess;
-using System.Runtime.CompilerServices;
 
 namespace IntuneAppRepair
 {
